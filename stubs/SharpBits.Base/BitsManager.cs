@@ -75,7 +75,7 @@ namespace SharpBits.Base
 
         public void Complete()
         {
-            if (state == JobState.Transferred && !completed)
+            if (state == JobState.Transferred)
             {
                 File.Delete(localFile);
                 File.Move(TemporaryFile, localFile);

@@ -6,11 +6,6 @@ namespace LMLiveUpdate.Tests
 {
     public class OSInfoTests
     {
-        public OSInfoTests()
-        {
-            new UpdateServer();
-        }
-
         [Theory]
         [InlineData("Professional", UPDATE_OSSKU.WIN8_PRO_X86, UPDATE_OSSKU.WIN8_PRO_X64)]
         [InlineData("CoreSingleLanguage", UPDATE_OSSKU.WIN8_SL_X86, UPDATE_OSSKU.WIN8_SL_X64)]
