@@ -45,7 +45,6 @@ namespace SharpBits.Base
         private string localFile;
         private Thread transfer;
         private volatile bool cancelled;
-        private bool completed;
         private volatile JobState state;
 
         public JobPriority Priority { get; set; }
@@ -79,16 +78,11 @@ namespace SharpBits.Base
             {
                 File.Delete(localFile);
                 File.Move(TemporaryFile, localFile);
-                completed = true;
             }
         }
 
         public void Cancel()
         {
-            if (completed)
-            {
-                return;
-            }
             cancelled = true;
             if (transfer != null)
             {
