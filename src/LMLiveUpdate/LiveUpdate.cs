@@ -107,7 +107,7 @@ namespace LMLiveUpdate
             }
             catch (Exception error)
             {
-                return 1;
+                return 2;
             }
         }
 
@@ -136,6 +136,7 @@ namespace LMLiveUpdate
                 }
                 catch (ZipException ex)
                 {
+                    return null;
                 }
             }
             else
@@ -164,6 +165,7 @@ namespace LMLiveUpdate
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 

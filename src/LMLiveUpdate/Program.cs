@@ -46,7 +46,7 @@ namespace LMLiveUpdate
                     Thread.Sleep(1000);
                     string strProcessName = LiveUpdate.DownloadLiveUpdate(oFixpackPath.szFixpackD, localDownloadPath);
 
-                    if (strProcessName != null)
+                    if (strProcessName != null && strProcessName != "c")
                     {
                         Thread.Sleep(1000);
                         Process _Process = Process.Start(strProcessName);
@@ -56,7 +56,7 @@ namespace LMLiveUpdate
                             string localDownloadPathB = Path.Combine(Environment.GetEnvironmentVariable("PROGRAMDATA"), @"OEM\Launch Manager\FixpackB");
                             int winMajor = Environment.OSVersion.Version.Major;
                             int winMinor = Environment.OSVersion.Version.Minor;
-                            if ((winMajor >= 6) && (winMinor >= 2))
+                            if ((winMajor > 6) || ((winMajor == 6) && (winMinor >= 2)))
                             {
                                 System.Threading.Thread newWindowThread = new System.Threading.Thread(() =>
                                 {
@@ -76,8 +76,10 @@ namespace LMLiveUpdate
                                 Library.NativeMethods.SwitchToThisWindow(mywind, true);
                                 strProcessName = LiveUpdate.DownloadLiveUpdate(oFixpackPath.szFixpackB, localDownloadPathB, true);
                             }
-
-                            strProcessName = LiveUpdate.DownloadLiveUpdate(oFixpackPath.szFixpackB, localDownloadPathB);
+                            else
+                            {
+                                strProcessName = LiveUpdate.DownloadLiveUpdate(oFixpackPath.szFixpackB, localDownloadPathB);
+                            }
                             if (strProcessName != null && strProcessName != "c")
                             {
                                 Process.Start(strProcessName);
@@ -90,7 +92,7 @@ namespace LMLiveUpdate
                 {
                     string localDownloadPathB = Path.Combine(Environment.GetEnvironmentVariable("TEMP"), @"Launch Manager\FixpackB");
                     string strProcessName = LiveUpdate.DownloadLiveUpdate(oFixpackPath.szFixpackB, localDownloadPathB);
-                    if (strProcessName != null)
+                    if (strProcessName != null && strProcessName != "c")
                     {
                         Process.Start(strProcessName);
                     }

@@ -106,7 +106,7 @@ namespace LMLiveUpdate
                             jobCreateResetEvent.Set();
                         }
                     }
-                    else
+                    else if (_bitsJob.State != JobState.Queued && _bitsJob.State != JobState.Connecting && _bitsJob.State != JobState.TransientError)
                     {
                         _downloadState = 2;
                         if (bProgressbar)

@@ -1,6 +1,7 @@
 // Stand-in for SharpBits.Base, the wrapper of Windows' BITS service, which these machines lack.
-// Only the members LMLiveUpdate calls. A job downloads its file (http or file://) on a background
-// thread into a temporary file beside its local name; Complete() puts it at that name.
+// Only the members LMLiveUpdate calls. A resumed job is queued, connects, then downloads its file
+// (http or file://) on a background thread into a temporary file beside its local name; Complete()
+// puts it at that name. TransientError is named for callers only: this stand-in never retries.
 using System;
 using System.IO;
 using System.Net;
@@ -20,9 +21,12 @@ namespace SharpBits.Base
 
     public enum JobState
     {
+        Queued,
+        Connecting,
         Transferring,
         Transferred,
         Error,
+        TransientError,
     }
 
     public class BitsManager
@@ -67,7 +71,7 @@ namespace SharpBits.Base
 
         public void Resume()
         {
-            state = JobState.Transferring;
+            state = JobState.Queued;
             transfer = new Thread(Transfer) { IsBackground = true };
             transfer.Start();
         }
@@ -95,10 +99,12 @@ namespace SharpBits.Base
         {
             try
             {
+                state = JobState.Connecting;
                 using (WebResponse response = WebRequest.Create(remoteUrl).GetResponse())
                 using (Stream input = response.GetResponseStream())
                 using (FileStream output = File.Create(TemporaryFile))
                 {
+                    state = JobState.Transferring;
                     Progress.BytesTotal = (ulong)Math.Max(response.ContentLength, 0);
                     byte[] buffer = new byte[8192];
                     int read;

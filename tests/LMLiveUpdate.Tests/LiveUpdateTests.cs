@@ -50,6 +50,18 @@ namespace LMLiveUpdate.Tests
         }
 
         [Fact]
+        public void DownloadLiveUpdateWaitsForAJobThatIsStillConnecting()
+        {
+            server.WriteList("8m1", "en", UpdateServer.Product, "9.0.0.0");
+            server.WriteFixpackD(Path.Combine(server.Root, "mark"));
+            server.AnswerAfter(1500);
+            FixPackPath paths = LiveUpdate.GetLiveUpdateURL(UpdateServer.Product, "8m1", "en");
+
+            Assert.Equal(Path.Combine(server.FixpackDFolder, "BUnzip") + "\\setup.exe", LiveUpdate.DownloadLiveUpdate(paths.szFixpackD, server.FixpackDFolder));
+            Assert.True(File.Exists(Path.Combine(server.FixpackDFolder, "BUnzip", "readme.txt")));
+        }
+
+        [Fact]
         public void DownloadLiveUpdateIsCancelledWhenNoProgressWindowIsOpen()
         {
             server.WriteList("8m1", "en", UpdateServer.Product, "9.0.0.0");

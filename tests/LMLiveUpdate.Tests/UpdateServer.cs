@@ -1,6 +1,10 @@
 using System;
 using System.CodeDom.Compiler;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.CSharp;
 using Microsoft.Win32;
@@ -69,6 +73,35 @@ namespace LMLiveUpdate.Tests
             Xunit.Assert.Empty(results.Errors);
             string folder = Directory.CreateDirectory(Path.Combine(Root, "application", "fixpack", LanguageTimestamp)).FullName;
             new FastZip().CreateZip(Path.Combine(folder, "Fixpack-D.zip"), content, false, null);
+        }
+
+        // Serves Root over http on a free loopback port instead, each answer after the delay, as a
+        // slow server does, and points the program at it.
+        public void AnswerAfter(int delay)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    using (NetworkStream stream = client.GetStream())
+                    {
+                        StreamReader request = new StreamReader(stream);
+                        string path = request.ReadLine().Split(' ')[1];
+                        while (request.ReadLine() != "")
+                        {
+                        }
+                        Thread.Sleep(delay);
+                        byte[] body = File.ReadAllBytes(Path.Combine(Root, Uri.UnescapeDataString(path).Substring(1)));
+                        byte[] head = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: " + body.Length + "\r\n\r\n");
+                        stream.Write(head, 0, head.Length);
+                        stream.Write(body, 0, body.Length);
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            Environment.SetEnvironmentVariable("LMLIVEUPDATE_SERVER", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
         }
 
         private static string NewFolder()
