@@ -25,7 +25,6 @@ namespace LMLiveUpdate
             Version appVersion = Assembly.GetExecutingAssembly().GetName().Version;
             FixPackPath oResult = new FixPackPath();
             Gdurl = AcrHttp.AlririoHTTP.GetGDUrl();
-            string appPath = string.Empty;
             string strData = string.Empty;
             string strResult = AcrHttp.AlririoHTTP.GetXmlDataByModelSkuLang(productName,
                 osSKU, langName, out strData);
@@ -48,16 +47,16 @@ namespace LMLiveUpdate
                                     string endWithB = "Fixpack-B.zip";
                                     string endWithD = "Fixpack-D.zip";
 
-                                    string _FixpackBPath = node.Attributes["InstallFile"].Value;
-                                    _FixpackBPath = _FixpackBPath.ToLower();
+                                    string _FixpackPath = node.Attributes["InstallFile"].Value;
+                                    _FixpackPath = _FixpackPath.ToLower();
                                     string matchString = @"application\fixpack\";
-                                    string _Language_Timestamp = _FixpackBPath.Substring(matchString.Length, 18);
-                                    _FixpackBPath = _FixpackBPath.Substring(0, matchString.Length);
+                                    string _Language_Timestamp = _FixpackPath.Substring(matchString.Length, 18);
+                                    _FixpackPath = _FixpackPath.Substring(0, matchString.Length);
 
-                                    string strLanguage = _Language_Timestamp + "\\" + endWithD;
-                                    _FixpackBPath = _FixpackBPath + strLanguage;
-                                    oResult.szFixpackD = _FixpackBPath;
-                                    oResult.szFixpackB = _FixpackBPath.Replace(endWithD, endWithB);
+                                    string strFixpackDFile = _Language_Timestamp + "\\" + endWithD;
+                                    _FixpackPath = _FixpackPath + strFixpackDFile;
+                                    oResult.szFixpackD = _FixpackPath;
+                                    oResult.szFixpackB = _FixpackPath.Replace(endWithD, endWithB);
                                     break;
                                 }
                             }
@@ -111,19 +110,18 @@ namespace LMLiveUpdate
             }
         }
 
-        static public string DownloadLiveUpdate(string serverurl, string dowloadpath, bool progressbar = false)
+        static public string DownloadLiveUpdate(string serverurl, string downloadpath, bool progressbar = false)
         {
             string downURL = Path.Combine(Gdurl, serverurl);
-            string localPathFile = Path.Combine(dowloadpath, "BZip\\" + Path.GetFileName(serverurl));
-            string _UnzipPath = Path.Combine(dowloadpath, "BUnzip");
+            string localPathFile = Path.Combine(downloadpath, "BZip\\" + Path.GetFileName(serverurl));
+            string _UnzipPath = Path.Combine(downloadpath, "BUnzip");
             CheckFolder(localPathFile);
             if (!Directory.Exists(_UnzipPath))
             {
                 Directory.CreateDirectory(_UnzipPath);
             }
             Thread.Sleep(1000);
-            int iResult = -1;
-            iResult = DownloadItem(downURL, localPathFile, "", progressbar);  // Create BITS job to download file
+            int iResult = DownloadItem(downURL, localPathFile, "", progressbar);  // Create BITS job to download file
             if (iResult == 0)
             {
                 try
