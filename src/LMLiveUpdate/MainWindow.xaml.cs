@@ -43,7 +43,7 @@ namespace LMLiveUpdate
         private void Window_SourceInitialized(object sender, System.EventArgs e)
         {
             // Get the Handle for the window
-            System.Windows.Interop.WindowInteropHelper helper = new WindowInteropHelper(this);
+            WindowInteropHelper helper = new WindowInteropHelper(this);
             // Get the source of the Windows Messages.
             HwndSource main = HwndSource.FromHwnd(helper.Handle);
             // Add the hook to the handler for preprocessing.
@@ -74,7 +74,7 @@ namespace LMLiveUpdate
                             this.Close();
                             break;
                         case (long)PROGRESS_STATUS.FAIL:
-                            MessageBox.Show(System.Windows.Application.Current.TryFindResource("MUI_Fail").ToString(), this.textblock_MainTitle.Text, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                            MessageBox.Show(Application.Current.TryFindResource("MUI_Fail").ToString(), this.textblock_MainTitle.Text, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                             this.Close();
                             break;
                     }
@@ -90,7 +90,7 @@ namespace LMLiveUpdate
 
         private void window_StateChanged(object sender, System.EventArgs e)
         {
-            this.WindowState = System.Windows.WindowState.Normal;
+            this.WindowState = WindowState.Normal;
         }
 
         private void button_Close_Click(object sender, RoutedEventArgs e)

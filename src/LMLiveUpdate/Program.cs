@@ -58,13 +58,13 @@ namespace LMLiveUpdate
                             int winMinor = Environment.OSVersion.Version.Minor;
                             if ((winMajor > 6) || ((winMajor == 6) && (winMinor >= 2)))
                             {
-                                System.Threading.Thread newWindowThread = new System.Threading.Thread(() =>
+                                Thread newWindowThread = new Thread(() =>
                                 {
                                     App app = new App();
                                     app.InitializeComponent();
                                     app.Run();
                                 });
-                                newWindowThread.SetApartmentState(System.Threading.ApartmentState.STA);
+                                newWindowThread.SetApartmentState(ApartmentState.STA);
                                 newWindowThread.Start();
 
                                 IntPtr mywind = Library.NativeMethods.FindWindow(null, "Launch Manager     ");
